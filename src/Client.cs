@@ -50,8 +50,8 @@ namespace ElraTor
         }
 
         /// <summary>
-        /// Returns the response body, or an empty string when the request fails with
-        /// HttpRequestException.
+        /// Returns the response body, or an empty string when the request fails, also when ApiUrl
+        /// is missing or not a valid URI.
         /// </summary>
         public async Task<string> sendData(string data)
         {
@@ -74,7 +74,7 @@ namespace ElraTor
                 Logger.Log(content);
                 return content;
             }
-            catch (HttpRequestException e)
+            catch (Exception e)
             {
                 Logger.Log("[ELRATOR ERROR] Failure server response]");
                 Logger.Log(e.ToString());

@@ -40,10 +40,13 @@ namespace ElraTor
                 // file and an empty file both land here.
                 if (data != "")
                 {
-                    await apiClient.sendData(data);
-                    // The file is removed only after the awaited send completes, whatever string
-                    // the send returned.
-                    if (deleteMetricFile())
+                    // sendData returns an empty string when the send failed; the file is then
+                    // kept so that its metrics are not lost.
+                    if (await apiClient.sendData(data) == "")
+                    {
+                        Logger.Log("[ELRATOR WARNING]: Metrics not sent, file kept");
+                    }
+                    else if (deleteMetricFile())
                     {
                         Logger.Log("[ELRATOR INFO]: Metrics file successfully removed");
                         return true;

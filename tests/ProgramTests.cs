@@ -97,6 +97,18 @@ namespace ElraTor.Tests
         }
 
         [Fact]
+        public void UnreachableApiAnswersErrorAndTheMetricsFileStays()
+        {
+            File.WriteAllText(metricsFile, "{\"metrics\":[]}");
+            File.WriteAllText(Path.Combine(folder, "ElraTor.ini"), "[CONFIG]\r\nApiUrl=http://127.0.0.1:1/metrics\r\n");
+
+            RunWithFiveFields();
+
+            Assert.Equal("ERROR", Response());
+            Assert.True(File.Exists(metricsFile));
+        }
+
+        [Fact]
         public void ArgumentOfOtherThanFiveFieldsWritesNothing()
         {
             Run("user¬pass¬" + metricsFile + "¬" + folder);
