@@ -94,10 +94,9 @@ namespace ElraTor
         /// </summary>
         public string readMetricFile()
         {
-            string metricTxtPath = metricPath;
             try
             {
-                using (StreamReader sr = File.OpenText(metricTxtPath))
+                using (StreamReader sr = File.OpenText(metricPath))
                 {
                    return sr.ReadToEnd();
                 }
@@ -113,13 +112,12 @@ namespace ElraTor
 
         public Boolean deleteMetricFile()
         {
-            string metricTxtPath = metricPath;
             // A file that has already gone counts as a failed delete.
-            if (File.Exists(metricTxtPath))
+            if (File.Exists(metricPath))
             {
                 try
                 {
-                    File.Delete(metricTxtPath);
+                    File.Delete(metricPath);
                     return true;
                 }
                 catch (IOException e)
